@@ -1,0 +1,62 @@
+using System.Collections.Generic;
+using System.Linq;
+using Brarovo.Front.Api.Benchmark.Helpers;
+using Brarovo.Front.Api.Benchmark.Properties;
+using Brarovo.Front.Api.Editors;
+using Brarovo.Front.Api.Editors.Stubs;
+using Brarovo.Front.Api.Data.Assortment;
+using Brarovo.Front.Api.Data.Organization.Sections;
+using Brarovo.Front.Api.Data.Orders;
+using Brarovo.Front.Api.Data.Security;
+
+namespace Brarovo.Front.Api.Benchmark.V8Preview4
+{
+    internal sealed partial class CreateOrderWithProductAndModifier : IBenchmark
+    {
+        /// <summary>
+        /// Sign-in and both lookups happen once here, so Execute times only building and submitting
+        /// the order.
+        /// </summary>
+        public CreateOrderWithProductAndModifier()
+        {
+            credentials = PluginContext.Operations.AuthenticateByPin(Settings.Default.UserPin);
+
+            // This takes the first active product with this name that sits in a menu section with
+            // at least one table. First throws if there is none.
+            var x = PluginContext.Operations.GetActiveProducts()
+                .Where(p => p.Name == "блины с семгой")
+                .Select(p => new { Product = p, Table = PluginContext.Operations.GetIncludedInMenuSectionsByProduct(p).SelectMany(s => s.Tables).FirstOrDefault() })
+                .Where(pair => pair.Table != null)
+                .First();
+
+            product = x.Product;
+            // Single throws unless exactly one active product has this name.
+            modifier = PluginContext.Operations.GetActiveProducts().Single(p => p.Name == "гренадин");
+            tables = new List<ITable> { x.Table };
+        }
+
+        public void Execute()
+        {
+            IEditSession editSession = PluginContext.Operations.CreateEditSession();
+
+            INewOrderStub order = editSession.CreateOrder(tables, null, null);
+            INewOrderGuestItemStub guest = editSession.AddOrderGuest("John Doe", order);
+            for (var i = 0; i < Settings.Default.ProductsCount; i++)
+            {
+                AddProductOrderItemWithModifier(editSession, order, guest);
+            }
+
+            PluginContext.Operations.SubmitChanges(credentials, editSession);
+        }
+
+        private void AddProductOrderItemWithModifier(IEditSession editSession, IOrderStub order,
+            IOrderGuestItemStub guest)
+        {
+            INewOrderProductItemStub productOrderItem = editSession.AddOrderProductItem(42, product, order, guest, null,
+                OrderItemCourse.Unspecified, null);
+            // The modifier is attached to the product item just added, so every product item gets
+            // its own modifier.
+            editSession.AddOrderModifierItem(1, modifier, null, order, productOrderItem, null, null);
+        }
+    }
+}
