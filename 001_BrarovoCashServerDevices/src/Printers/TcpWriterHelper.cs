@@ -8,7 +8,7 @@ namespace Brarovo.CashServer.Devices.Printers
 {
     public sealed class TcpWriterHelper
     {
-        private static readonly ILog Log = LogFactory.Instance.GetLogger(typeof(PortWriterHelper));
+        private static readonly ILog Log = LogFactory.Instance.GetLogger(typeof(TcpWriterHelper));
 
         /// <summary>
         /// Any failure, including connect, write and read timeout, comes back as an error result

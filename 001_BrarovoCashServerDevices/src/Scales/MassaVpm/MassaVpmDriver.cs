@@ -13,7 +13,7 @@ namespace Brarovo.CashServer.Devices.Scales.MassaVpm
     /// </summary>
     public class MassaVpmPacket
     {
-        private static readonly ILog Log = LogFactory.Instance.GetLogger(typeof(MassaVpmDriver));
+        private static readonly ILog Log = LogFactory.Instance.GetLogger(typeof(MassaVpmPacket));
 
         // 0xF8 0x55 0xCE
         private static readonly byte[] PacketHeader = { 0xF8, 0x55, 0xCE };
@@ -363,7 +363,7 @@ namespace Brarovo.CashServer.Devices.Scales.MassaVpm
         private readonly uint maskFile;
 
         public MassaVpmResetFiles(UInt32 maskFile)
-            : base(MassaVpmCommand.CmdResetFiles, 4)
+            : base(MassaVpmCommand.CmdResetFiles, 5)
         {
             this.maskFile = maskFile;
         }

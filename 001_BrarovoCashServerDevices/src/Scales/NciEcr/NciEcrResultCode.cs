@@ -1,0 +1,10 @@
+namespace Brarovo.CashServer.Devices.Scales.NciEcr
+{
+    public enum NciEcrResultCode
+    {
+        NoError,
+        PortOpenError,
+        NoConnection,
+        PortReadWriteError
+    }
+}
