@@ -136,22 +136,37 @@ namespace Brarovo.Tests
             return process;
         }
 
-        [Fact]
-        public void NciEcrDriver_WeighsOnTheStandInScale()
+        /// <summary>
+        /// Weighs once on the scale that the program links as COM{number}.
+        /// </summary>
+        private static ManagedWeightingResult WeighOn(int number, string program, params string[] arguments)
         {
-            var scaleScript = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs/nci-scale/scale.sh");
-            using (var scale = StartPort(61, "bash", scaleScript, "61", "1.25"))
+            using (var scale = StartPort(number, program, arguments))
             using (var driver = new NciEcrDriver())
             {
-                driver.Connect(61, 9600);
+                driver.Connect(number, 9600);
                 var result = driver.GetWeight(2000);
                 scale.Kill();
 
                 Assert.Equal(NciEcrResultCode.NoError, driver.ResultCode);
-                Assert.Equal(1.25, result.Weight);
-                Assert.Equal(ManagedWeightingState.Stable, result.State);
-                Assert.Equal(ManagedUnitweight.Kilogramm, result.Unit);
+                return result;
             }
+        }
+
+        [Fact]
+        public void NciEcrDriver_WeighsOnTheStandInScale()
+        {
+            var scaleScript = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs/nci-scale/scale.sh");
+            var result = WeighOn(61, "bash", scaleScript, "61", "1.25");
+            Assert.Equal(1.25, result.Weight);
+            Assert.Equal(ManagedWeightingState.Stable, result.State);
+            Assert.Equal(ManagedUnitweight.Kilogramm, result.Unit);
+
+            // A scale whose reply arrives in two parts, the second after the driver's 100 ms pause.
+            File.WriteAllText("split-reply.sh", "head -c 2 >/dev/null; printf '\\n01.25'; sleep 0.5; printf '0KG\\r\\nS00\\r\\003'; sleep 2");
+            result = WeighOn(64, "socat", "PTY,link=COM64,raw,echo=0", "EXEC:'sh split-reply.sh'");
+            Assert.Equal(1.25, result.Weight);
+            Assert.Equal(ManagedWeightingState.Stable, result.State);
         }
 
         [Fact]
@@ -177,6 +192,17 @@ namespace Brarovo.Tests
                 silent.Kill();
 
                 Assert.Equal(NciEcrResultCode.NoConnection, driver.ResultCode);
+            }
+
+            // A scale that sends part of its reply and closes the line.
+            File.WriteAllText("cut-reply.sh", "head -c 2 >/dev/null; printf '\\n01.25'");
+            using (StartPort(65, "socat", "PTY,link=COM65,raw,echo=0", "EXEC:'sh cut-reply.sh'"))
+            using (var driver = new NciEcrDriver())
+            {
+                driver.Connect(65, 9600);
+                Assert.Null(driver.GetWeight(2000));
+
+                Assert.Equal(NciEcrResultCode.PortReadWriteError, driver.ResultCode);
             }
         }
 

@@ -71,8 +71,8 @@ namespace Brarovo.CashServer.Devices.Scales.NciEcr
 
         /// <summary>
         /// Returns null on a handled port error, with the reason in ResultCode, and otherwise the
-        /// parsed reply. timeStableInMs bounds the wait for the reply, not the 100 ms pause before
-        /// it.
+        /// parsed reply. timeStableInMs bounds each wait for a part of the reply, not the 100 ms pause
+        /// before it.
         /// </summary>
         public ManagedWeightingResult GetWeight(int timeStableInMs)
         {
@@ -101,9 +101,17 @@ namespace Brarovo.CashServer.Devices.Scales.NciEcr
 
                 // Даем времени отреагировать устройству
                 Thread.Sleep(100);
-                // Общее время, за которое могут прийти данные
+                // Время, за которое должна прийти каждая часть данных
                 port.ReadTimeout = timeStableInMs;
-                port.Read(data, 0, NciEcrSerializer.GetWeightResponseLength);
+                // The reply may come in parts; no bytes at all means the other end closed the line.
+                for (int read = 0, count; read < data.Length; read += count)
+                {
+                    count = port.Read(data, read, data.Length - read);
+                    if (count == 0)
+                    {
+                        throw new System.IO.EndOfStreamException();
+                    }
+                }
             }
             catch (Exception ex)
             {
