@@ -12,7 +12,7 @@ using Brarovo.Framework.Common;
 namespace Brarovo.CashServer.Devices.Example
 {
     /// <summary>
-    /// Runs each job of the device library once with the inputs from the command line.
+    /// Runs each operation of the device library once with the inputs from the command line.
     /// </summary>
     public static class Program
     {

@@ -197,21 +197,21 @@ namespace Brarovo.CashServer.Devices.Scales.MassaVpm
             UInt16 crc16 = 0x0000;
             for (var i = startPos; i < startPos + length; i++)
             {
-                UInt16 a = 0;
-                var b = (UInt16)(crc16 & 0xFF00);
+                UInt16 tableValue = 0;
+                var highBits = (UInt16)(crc16 & 0xFF00);
                 for (var j = 0; j < 8; j++)
                 {
-                    if (((b ^ a) & 0x8000) != 0)
+                    if (((highBits ^ tableValue) & 0x8000) != 0)
                     {
-                        a = (UInt16)((a << 1) ^ polynom);
+                        tableValue = (UInt16)((tableValue << 1) ^ polynom);
                     }
                     else
                     {
-                        a = (UInt16)(a << 1);
+                        tableValue = (UInt16)(tableValue << 1);
                     }
-                    b <<= 1;
+                    highBits <<= 1;
                 }
-                crc16 = (UInt16)(a ^ (crc16 << 8) ^ (data[i] & 0xFF));
+                crc16 = (UInt16)(tableValue ^ (crc16 << 8) ^ (data[i] & 0xFF));
             }
             return crc16;
         }
@@ -235,7 +235,7 @@ namespace Brarovo.CashServer.Devices.Scales.MassaVpm
     public sealed class MassaVpmPoll : MassaVpmPacket
     {
         public MassaVpmPoll()
-            : base(MassaVpmCommand.CmdPoll, 1) {}
+            : base(MassaVpmCommand.CmdPoll, MinDataLength) {}
     }
 
     public sealed class MassaVpmAckPoll : MassaVpmPacket

@@ -21,9 +21,9 @@ namespace Brarovo.CashServer.Devices.Scales.NciEcr
 
             if (data[3] == 0x2E)
             {
-                var temp = Encoding.ASCII.GetString(data, 7, 2);
+                var unit = Encoding.ASCII.GetString(data, 7, 2);
 
-                if (temp == "KG")
+                if (unit == "KG")
                 {
                     try
                     {
