@@ -7,6 +7,6 @@ namespace Brarovo.Front.Api.Benchmark
   {
     public const string CarbonaraName = "карбонара";
     public const string PancakesWithSalmonName = "блины с семгой";
-    public const string CreamName = "гренадин";
+    public const string GrenadineName = "гренадин";
   }
 }

@@ -38,7 +38,7 @@ namespace Brarovo.Front.Api.Benchmark.V7Preview7
 
       product = result.Product;
       // Single throws unless exactly one active product has this name.
-      modifier = PluginContext.Operations.GetActiveProducts().Single(p => p.Name == TestData.CreamName);
+      modifier = PluginContext.Operations.GetActiveProducts().Single(p => p.Name == TestData.GrenadineName);
       tables = new List<ITable> { result.Table };
     }
 

@@ -23,14 +23,14 @@ namespace Brarovo.Front.Api.Benchmark.V8Preview3
 
             // This takes the first active product with this name that sits in a menu section with
             // at least one table. First throws if there is none.
-            var x = PluginContext.Operations.GetActiveProducts()
+            var productInfo = PluginContext.Operations.GetActiveProducts()
                 .Where(p => p.Name == "карбонара")
                 .Select(p => new { Product = p, Table = PluginContext.Operations.GetIncludedInMenuSectionsByProduct(p).SelectMany(s => s.Tables).FirstOrDefault() })
                 .Where(pair => pair.Table != null)
                 .First();
 
-            product = x.Product;
-            tables = new List<ITable> { x.Table };
+            product = productInfo.Product;
+            tables = new List<ITable> { productInfo.Table };
         }
 
         public void Execute()

@@ -23,16 +23,16 @@ namespace Brarovo.Front.Api.Benchmark.V8Preview3
 
             // This takes the first active product with this name that sits in a menu section with
             // at least one table. First throws if there is none.
-            var x = PluginContext.Operations.GetActiveProducts()
+            var productInfo = PluginContext.Operations.GetActiveProducts()
                 .Where(p => p.Name == "блины с семгой")
                 .Select(p => new { Product = p, Table = PluginContext.Operations.GetIncludedInMenuSectionsByProduct(p).SelectMany(s => s.Tables).FirstOrDefault() })
                 .Where(pair => pair.Table != null)
                 .First();
 
-            product = x.Product;
+            product = productInfo.Product;
             // Single throws unless exactly one active product has this name.
             modifier = PluginContext.Operations.GetActiveProducts().Single(p => p.Name == "гренадин");
-            tables = new List<ITable> { x.Table };
+            tables = new List<ITable> { productInfo.Table };
         }
 
         public void Execute()
