@@ -25,9 +25,9 @@ namespace WMEncoderLib
             // AB5AF3CC-9347-4DC1-92E3-B96537B8C446, the interface ID of _IWMEncBasicEditEvents.
             System.Guid tmpIID = new System.Guid(new byte[]
             {
-                (byte)0xCC, (byte)0xF3, (byte)0x5A, (byte)0xAB, (byte)0x47, (byte)0x93, (byte)0xC1,
-                (byte)0x4D, (byte)0x92, (byte)0xE3, (byte)0xB9, (byte)0x65, (byte)0x37, (byte)0xB8,
-                (byte)0xC4, (byte)0x46
+                0xCC, 0xF3, 0x5A, 0xAB, 0x47, 0x93, 0xC1,
+                0x4D, 0x92, 0xE3, 0xB9, 0x65, 0x37, 0xB8,
+                0xC4, 0x46
             });
             m_ConnectionPointContainer.FindConnectionPoint(ref tmpIID, out tmpConnectionPoint);
             m_ConnectionPoint = tmpConnectionPoint;
@@ -68,7 +68,7 @@ namespace WMEncoderLib
                     for (int tmpIndx = 0; tmpIndx < tmpCnt; tmpIndx++)
                     {
                         WMEncoderLib._IWMEncBasicEditEvents_SinkHelper tmpEntry = ((WMEncoderLib._IWMEncBasicEditEvents_SinkHelper)(m_aEventSinkHelpers[tmpIndx]));
-                        if ((tmpEntry.m_OnStateChangeDelegate != null) && (tmpEntry.m_OnStateChangeDelegate.Equals(handler) == true))
+                        if ((tmpEntry.m_OnStateChangeDelegate != null) && (tmpEntry.m_OnStateChangeDelegate.Equals(handler)))
                         {
                             m_aEventSinkHelpers.RemoveAt(tmpIndx); m_ConnectionPoint.Unadvise(tmpEntry.m_dwCookie);
                             if (tmpCnt == 1)
@@ -123,7 +123,7 @@ namespace WMEncoderLib
                     for (int tmpIndx = 0; tmpIndx < tmpCnt; tmpIndx++)
                     {
                         WMEncoderLib._IWMEncBasicEditEvents_SinkHelper tmpEntry = ((WMEncoderLib._IWMEncBasicEditEvents_SinkHelper)(m_aEventSinkHelpers[tmpIndx]));
-                        if ((tmpEntry.m_OnErrorDelegate != null) && (tmpEntry.m_OnErrorDelegate.Equals(handler) == true))
+                        if ((tmpEntry.m_OnErrorDelegate != null) && (tmpEntry.m_OnErrorDelegate.Equals(handler)))
                         {
                             m_aEventSinkHelpers.RemoveAt(tmpIndx); m_ConnectionPoint.Unadvise(tmpEntry.m_dwCookie);
                             if (tmpCnt == 1)

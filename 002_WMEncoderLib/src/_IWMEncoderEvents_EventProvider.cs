@@ -35,14 +35,14 @@ namespace WMEncoderLib
             // byte-array order; sinks advised on this point must implement that interface.
             tmpIID = new System.Guid(new byte[] 
             { 
-                (byte)0x62, (byte)0x60, (byte)0x2B, (byte)0x63, (byte)0xC6, (byte)0xBB, (byte)0xD2, 
-                (byte)0x11, (byte)0xA3, (byte)0x29, (byte)0x00, (byte)0x60, (byte)0x97, (byte)0xC4, 
-                (byte)0xE4, (byte)0x76
+                0x62, 0x60, 0x2B, 0x63, 0xC6, 0xBB, 0xD2, 
+                0x11, 0xA3, 0x29, 0x00, 0x60, 0x97, 0xC4, 
+                0xE4, 0x76
              });
             // A failure HRESULT surfaces as an exception; m_ConnectionPoint is then still null, so
             // a later add tries Init again.
             m_ConnectionPointContainer.FindConnectionPoint(ref tmpIID, out tmpConnectionPoint);
-            m_ConnectionPoint = ((IConnectionPoint)(tmpConnectionPoint));
+            m_ConnectionPoint = tmpConnectionPoint;
             // The list is created together with the connection point, so the two are either both
             // set or both null.
             m_aEventSinkHelpers = new ArrayList();
@@ -96,7 +96,7 @@ namespace WMEncoderLib
                         WMEncoderLib._IWMEncoderEvents_SinkHelper tmpEntry = ((WMEncoderLib._IWMEncoderEvents_SinkHelper)(m_aEventSinkHelpers[tmpIndx]));
                         // Delegate equality compares target and method, so a new delegate over the
                         // same instance and method still matches the stored one.
-                        if ((tmpEntry.m_OnStateChangeDelegate != null) && (tmpEntry.m_OnStateChangeDelegate.Equals(handler) == true))
+                        if ((tmpEntry.m_OnStateChangeDelegate != null) && (tmpEntry.m_OnStateChangeDelegate.Equals(handler)))
                         {
                             // The entry leaves the list before Unadvise runs, so it is gone from
                             // the list even if Unadvise throws.
@@ -152,7 +152,7 @@ namespace WMEncoderLib
                     for (int tmpIndx = 0; tmpIndx < tmpCnt; tmpIndx++)
                     {
                         WMEncoderLib._IWMEncoderEvents_SinkHelper tmpEntry = ((WMEncoderLib._IWMEncoderEvents_SinkHelper)(m_aEventSinkHelpers[tmpIndx]));
-                        if ((tmpEntry.m_OnErrorDelegate != null) && (tmpEntry.m_OnErrorDelegate.Equals(handler) == true))
+                        if ((tmpEntry.m_OnErrorDelegate != null) && (tmpEntry.m_OnErrorDelegate.Equals(handler)))
                         {
                             m_aEventSinkHelpers.RemoveAt(tmpIndx); m_ConnectionPoint.Unadvise(tmpEntry.m_dwCookie);
                             if (tmpCnt == 1)
@@ -200,7 +200,7 @@ namespace WMEncoderLib
                     for (int tmpIndx = 0; tmpIndx < tmpCnt; tmpIndx++)
                     {
                         WMEncoderLib._IWMEncoderEvents_SinkHelper tmpEntry = ((WMEncoderLib._IWMEncoderEvents_SinkHelper)(m_aEventSinkHelpers[tmpIndx]));
-                        if ((tmpEntry.m_OnArchiveStateChangeDelegate != null) && (tmpEntry.m_OnArchiveStateChangeDelegate.Equals(handler) == true))
+                        if ((tmpEntry.m_OnArchiveStateChangeDelegate != null) && (tmpEntry.m_OnArchiveStateChangeDelegate.Equals(handler)))
                         {
                             m_aEventSinkHelpers.RemoveAt(tmpIndx); m_ConnectionPoint.Unadvise(tmpEntry.m_dwCookie);
                             if (tmpCnt == 1)
@@ -248,7 +248,7 @@ namespace WMEncoderLib
                     for (int tmpIndx = 0; tmpIndx < tmpCnt; tmpIndx++)
                     {
                         WMEncoderLib._IWMEncoderEvents_SinkHelper tmpEntry = ((WMEncoderLib._IWMEncoderEvents_SinkHelper)(m_aEventSinkHelpers[tmpIndx]));
-                        if ((tmpEntry.m_OnConfigChangeDelegate != null) && (tmpEntry.m_OnConfigChangeDelegate.Equals(handler) == true))
+                        if ((tmpEntry.m_OnConfigChangeDelegate != null) && (tmpEntry.m_OnConfigChangeDelegate.Equals(handler)))
                         {
                             m_aEventSinkHelpers.RemoveAt(tmpIndx); m_ConnectionPoint.Unadvise(tmpEntry.m_dwCookie);
                             if (tmpCnt == 1)
@@ -296,7 +296,7 @@ namespace WMEncoderLib
                     for (int tmpIndx = 0; tmpIndx < tmpCnt; tmpIndx++)
                     {
                         WMEncoderLib._IWMEncoderEvents_SinkHelper tmpEntry = ((WMEncoderLib._IWMEncoderEvents_SinkHelper)(m_aEventSinkHelpers[tmpIndx]));
-                        if ((tmpEntry.m_OnClientConnectDelegate != null) && (tmpEntry.m_OnClientConnectDelegate.Equals(handler) == true))
+                        if ((tmpEntry.m_OnClientConnectDelegate != null) && (tmpEntry.m_OnClientConnectDelegate.Equals(handler)))
                         {
                             m_aEventSinkHelpers.RemoveAt(tmpIndx); m_ConnectionPoint.Unadvise(tmpEntry.m_dwCookie);
                             if (tmpCnt == 1)
@@ -344,7 +344,7 @@ namespace WMEncoderLib
                     for (int tmpIndx = 0; tmpIndx < tmpCnt; tmpIndx++)
                     {
                         WMEncoderLib._IWMEncoderEvents_SinkHelper tmpEntry = ((WMEncoderLib._IWMEncoderEvents_SinkHelper)(m_aEventSinkHelpers[tmpIndx]));
-                        if ((tmpEntry.m_OnClientDisconnectDelegate != null) && (tmpEntry.m_OnClientDisconnectDelegate.Equals(handler) == true))
+                        if ((tmpEntry.m_OnClientDisconnectDelegate != null) && (tmpEntry.m_OnClientDisconnectDelegate.Equals(handler)))
                         {
                             m_aEventSinkHelpers.RemoveAt(tmpIndx); m_ConnectionPoint.Unadvise(tmpEntry.m_dwCookie);
                             if (tmpCnt == 1)
@@ -392,7 +392,7 @@ namespace WMEncoderLib
                     for (int tmpIndx = 0; tmpIndx < tmpCnt; tmpIndx++)
                     {
                         WMEncoderLib._IWMEncoderEvents_SinkHelper tmpEntry = ((WMEncoderLib._IWMEncoderEvents_SinkHelper)(m_aEventSinkHelpers[tmpIndx]));
-                        if ((tmpEntry.m_OnSourceStateChangeDelegate != null) && (tmpEntry.m_OnSourceStateChangeDelegate.Equals(handler) == true))
+                        if ((tmpEntry.m_OnSourceStateChangeDelegate != null) && (tmpEntry.m_OnSourceStateChangeDelegate.Equals(handler)))
                         {
                             m_aEventSinkHelpers.RemoveAt(tmpIndx); m_ConnectionPoint.Unadvise(tmpEntry.m_dwCookie);
                             if (tmpCnt == 1)
@@ -441,7 +441,7 @@ namespace WMEncoderLib
                     for (int tmpIndx = 0; tmpIndx < tmpCnt; tmpIndx++)
                     {
                         WMEncoderLib._IWMEncoderEvents_SinkHelper tmpEntry = ((WMEncoderLib._IWMEncoderEvents_SinkHelper)(m_aEventSinkHelpers[tmpIndx]));
-                        if ((tmpEntry.m_OnDeviceControlStateChangeDelegate != null) && (tmpEntry.m_OnDeviceControlStateChangeDelegate.Equals(handler) == true))
+                        if ((tmpEntry.m_OnDeviceControlStateChangeDelegate != null) && (tmpEntry.m_OnDeviceControlStateChangeDelegate.Equals(handler)))
                         {
                             m_aEventSinkHelpers.RemoveAt(tmpIndx); m_ConnectionPoint.Unadvise(tmpEntry.m_dwCookie);
                             if (tmpCnt == 1)
@@ -489,7 +489,7 @@ namespace WMEncoderLib
                     for (int tmpIndx = 0; tmpIndx < tmpCnt; tmpIndx++)
                     {
                         WMEncoderLib._IWMEncoderEvents_SinkHelper tmpEntry = ((WMEncoderLib._IWMEncoderEvents_SinkHelper)(m_aEventSinkHelpers[tmpIndx]));
-                        if ((tmpEntry.m_OnIndexerStateChangeDelegate != null) && (tmpEntry.m_OnIndexerStateChangeDelegate.Equals(handler) == true))
+                        if ((tmpEntry.m_OnIndexerStateChangeDelegate != null) && (tmpEntry.m_OnIndexerStateChangeDelegate.Equals(handler)))
                         {
                             m_aEventSinkHelpers.RemoveAt(tmpIndx); m_ConnectionPoint.Unadvise(tmpEntry.m_dwCookie);
                             if (tmpCnt == 1)
@@ -538,7 +538,7 @@ namespace WMEncoderLib
                     for (int tmpIndx = 0; tmpIndx < tmpCnt; tmpIndx++)
                     {
                         WMEncoderLib._IWMEncoderEvents_SinkHelper tmpEntry = ((WMEncoderLib._IWMEncoderEvents_SinkHelper)(m_aEventSinkHelpers[tmpIndx]));
-                        if ((tmpEntry.m_OnAcquireCredentialsDelegate != null) && (tmpEntry.m_OnAcquireCredentialsDelegate.Equals(handler) == true))
+                        if ((tmpEntry.m_OnAcquireCredentialsDelegate != null) && (tmpEntry.m_OnAcquireCredentialsDelegate.Equals(handler)))
                         {
                             m_aEventSinkHelpers.RemoveAt(tmpIndx); m_ConnectionPoint.Unadvise(tmpEntry.m_dwCookie);
                             if (tmpCnt == 1)
@@ -586,7 +586,7 @@ namespace WMEncoderLib
                     for (int tmpIndx = 0; tmpIndx < tmpCnt; tmpIndx++)
                     {
                         WMEncoderLib._IWMEncoderEvents_SinkHelper tmpEntry = ((WMEncoderLib._IWMEncoderEvents_SinkHelper)(m_aEventSinkHelpers[tmpIndx]));
-                        if ((tmpEntry.m_OnClientDNSNameResolvedDelegate != null) && (tmpEntry.m_OnClientDNSNameResolvedDelegate.Equals(handler) == true))
+                        if ((tmpEntry.m_OnClientDNSNameResolvedDelegate != null) && (tmpEntry.m_OnClientDNSNameResolvedDelegate.Equals(handler)))
                         {
                             m_aEventSinkHelpers.RemoveAt(tmpIndx); m_ConnectionPoint.Unadvise(tmpEntry.m_dwCookie);
                             if (tmpCnt == 1)
