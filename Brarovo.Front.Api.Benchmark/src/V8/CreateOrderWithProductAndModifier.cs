@@ -4,6 +4,8 @@ using System.Linq;
 using Brarovo.Front.Api.Benchmark.Helpers;
 using Brarovo.Front.Api.Benchmark.Properties;
 using Brarovo.Front.Api.Data.Organization.Sections;
+using Brarovo.Front.Api.Editors;
+using Brarovo.Front.Api.Editors.Stubs;
 #endregion
 
 namespace Brarovo.Front.Api.Benchmark.V8
@@ -50,9 +52,9 @@ namespace Brarovo.Front.Api.Benchmark.V8
         /// <summary>
         /// Each call adds one product item for the guest and attaches one modifier to that item.
         /// </summary>
-        private void AddProductOrderItemWithModifier(global::Brarovo.Front.Api.Editors.IEditSession editSession,
-                                                     global::Brarovo.Front.Api.Editors.Stubs.IOrderStub order,
-                                                     global::Brarovo.Front.Api.Editors.Stubs.IOrderGuestItemStub guest)
+        private void AddProductOrderItemWithModifier(IEditSession editSession,
+                                                     IOrderStub order,
+                                                     IOrderGuestItemStub guest)
         {
             var productItem = editSession.AddOrderProductItem(42, product, order, guest);
             // Uses the product item returned just above, so the product must be added before its
